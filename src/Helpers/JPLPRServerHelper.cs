@@ -157,7 +157,7 @@ namespace JP_LPR_Server.Helpers
         {
             if (!InValidJPLPRServerFolder(jpLPRServerFolder))
             {
-                throw new Exception($"");
+                throw new Exception("Invalid JP LPR Server Folder: " + jpLPRServerFolder);
             }
         }
 

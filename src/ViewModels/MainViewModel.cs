@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Configuration;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -423,10 +424,92 @@ namespace JP_LPR_Server.ViewModels
 
         private async void BuildSolutionHandler()
         {
+            SaveFileDialog dialog = new SaveFileDialog();
+            dialog.FileName = "JP_LPR_Server_" + JPLPRServerVersion + ".zip";
+            dialog.Filter = "Zip files (*.zip)|*.zip";
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+
+            try
+            {
+                JPLPRServerHelper.CheckJPLPRServerPath(JPLPRServerFolder);
+                JPLPRServerHelper.CheckJPLPRServerVersion(JPLPRServerVersion);
+                JPLPRServerHelper.CheckJPLPRServerProjectIsOpen();
+
+                IsEnableBuildButton = false;
+                IsEnableInfo = false;
+                IsEnablePushToVersionButton = false;
+                IsBuilded = false;
+                IsBuilding = true;
+
+                AddLog(LogItem.Info("Update JP LPR Server version to " + JPLPRServerVersion));
+                JPLPRServerHelper.UpdateJPLPRServerVersion(JPLPRServerFolder, JPLPRServerVersion);
+
+                string solution = JPLPRServerHelper.GetJPLPRServerSolution(JPLPRServerFolder);
+                AddLog(LogItem.Info("Build " + solution));
+                await VisualStudioHelper.BuildSolutionAsync(VisualStudioCommonToolsFolder, solution, (msg) =>
+                {
+                    AddLog(LogItem.Normal(msg));
+                });
+
+                AddLog(LogItem.Info("Create release file " + dialog.FileName));
+                await JPLPRServerHelper.CreateReleaseFileAsync(dialog.FileName, JPLPRServerFolder);
+                _releaseFilePath = dialog.FileName;
+
+                AddLog(LogItem.Info("Build completed: " + _releaseFilePath));
+                IsBuilded = true;
+                IsEnablePushToVersionButton = true;
+            }
+            catch (Exception ex)
+            {
+                if (ex.Message != "")
+                {
+                    AddLog(LogItem.Error(ex.Message));
+                }
+            }
+
+            IsBuilding = false;
+            IsEnableBuildButton = true;
+            IsEnableInfo = true;
         }
 
         private async void PushToVersionHandler()
         {
+            IsEnablePushToVersionButton = false;
+            IsPushingToVersion = true;
+
+            try
+            {
+                string serverUrl = ConfigurationManager.AppSettings["VersionServerUrl"];
+                AddLog(LogItem.Info("Get groups from " + serverUrl));
+                List<GroupModel> groups = await VersionServerHelper.GetGroupsAsync(serverUrl);
+
+                VersionModel versionModel = new VersionModel(JPLPRServerVersion);
+                versionModel.local_file_path = _releaseFilePath;
+                versionModel = EnterPushToVersionInfo(versionModel, groups);
+                if (versionModel == null)
+                {
+                    AddLog(LogItem.Normal("Push to version cancelled"));
+                }
+                else
+                {
+                    AddLog(LogItem.Info("Upload " + versionModel.local_file_path));
+                    versionModel.file_path = await VersionServerHelper.UploadFileAsync(serverUrl, versionModel.local_file_path);
+
+                    AddLog(LogItem.Info("Push version " + versionModel.version));
+                    VersionModel pushed = await VersionServerHelper.PushVersionAsync(serverUrl, versionModel);
+                    AddLog(LogItem.Info("Pushed version " + pushed.version + " with id " + pushed.id));
+                }
+            }
+            catch (Exception ex)
+            {
+                AddLog(LogItem.Error(ex.Message));
+            }
+
+            IsPushingToVersion = false;
+            IsEnablePushToVersionButton = true;
         }
 
         /// <summary>
@@ -491,6 +574,13 @@ namespace JP_LPR_Server.ViewModels
 
         private VersionModel EnterPushToVersionInfo(VersionModel curVersionModel, List<GroupModel> groups)
         {
+            curVersionModel.SetGroups(groups);
+            PushToVersionWindow window = new PushToVersionWindow(curVersionModel, MainWind);
+            if (window.ShowDialog() == true)
+            {
+                return curVersionModel;
+            }
+
             return null;
         }
     }

@@ -1,0 +1,6 @@
+namespace JP_LPR_Server.Base
+{
+    public class BaseViewModel : BindableBase
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace JP_LPR_Server.Base
+{
+    public enum TrainModelTypeEnum
+    {
+        PROVINCE,
+        HIRAGANA,
+        NUMBER
+    }
+}
