@@ -221,8 +221,15 @@ namespace JP_LPR_Server.ViewModels
             // be initialised before the modal dialog opens.
             IsEnableLabel = false;
             MyLabelWindow browser = new MyLabelWindow(TrainModelType, ImageList);
-            await browser.InitializeAsync();
-            browser.ShowDialog();
+            try
+            {
+                await browser.InitializeAsync();
+                browser.ShowDialog();
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show(ex.Message, "Error");
+            }
             IsEnableLabel = true;
         }
     }
