@@ -155,7 +155,7 @@ namespace JP_LPR_Server.Helpers
 
         public static void CheckJPLPRServerPath(string jpLPRServerFolder)
         {
-            if (!InValidJPLPRServerFolder(jpLPRServerFolder))
+            if (!IsValidJPLPRServerFolder(jpLPRServerFolder))
             {
                 throw new Exception("Invalid JP LPR Server Folder: " + jpLPRServerFolder);
             }
@@ -165,7 +165,7 @@ namespace JP_LPR_Server.Helpers
         /// Returns true when the folder is valid, meaning it holds both AssemblyInfo.cs and the
         /// solution file.
         /// </summary>
-        public static bool InValidJPLPRServerFolder(string folder)
+        public static bool IsValidJPLPRServerFolder(string folder)
         {
             string jpLprServerVersionFile = Path.Combine(folder,
                 "ObdeNix.Japan.ImageProcessing.MultiServerManager", "Properties", "AssemblyInfo.cs");

@@ -543,12 +543,12 @@ namespace JP_LPR_Server.ViewModels
                 string selectedFolder = FolderBrowserHelper.OpenFolderDialog(VisualStudioCommonToolsFolder);
                 // An empty result means the dialog was cancelled, which is neither saved nor
                 // logged.
-                if (!string.IsNullOrEmpty(selectedFolder) && VisualStudioHelper.InValidVisualStudioCommonToolsFolder(selectedFolder))
+                if (!string.IsNullOrEmpty(selectedFolder) && VisualStudioHelper.IsValidVisualStudioCommonToolsFolder(selectedFolder))
                 {
                     VisualStudioCommonToolsFolder = selectedFolder;
                     LocalStorage.VisualStudioCommonToolsFolder = VisualStudioCommonToolsFolder;
                 }
-                else if (!string.IsNullOrEmpty(selectedFolder) && !VisualStudioHelper.InValidVisualStudioCommonToolsFolder(selectedFolder))
+                else if (!string.IsNullOrEmpty(selectedFolder) && !VisualStudioHelper.IsValidVisualStudioCommonToolsFolder(selectedFolder))
                 {
                     AddLog(LogItem.Error("Invalid Visual Studio Common Tools Folder: " + selectedFolder));
                 }
@@ -556,7 +556,7 @@ namespace JP_LPR_Server.ViewModels
             else if (type.ToString() == "JPLPRServerFolder")
             {
                 string selectedFolder = FolderBrowserHelper.OpenFolderDialog(JPLPRServerFolder);
-                if (!string.IsNullOrEmpty(selectedFolder) && JPLPRServerHelper.InValidJPLPRServerFolder(selectedFolder))
+                if (!string.IsNullOrEmpty(selectedFolder) && JPLPRServerHelper.IsValidJPLPRServerFolder(selectedFolder))
                 {
                     JPLPRServerFolder = selectedFolder;
                     LocalStorage.JPLPRServerFolder = JPLPRServerFolder;
@@ -565,7 +565,7 @@ namespace JP_LPR_Server.ViewModels
                     AutoGetJPLPRServerVersion();
                     AutoGetModelUrl();
                 }
-                else if (!string.IsNullOrEmpty(selectedFolder) && !JPLPRServerHelper.InValidJPLPRServerFolder(selectedFolder))
+                else if (!string.IsNullOrEmpty(selectedFolder) && !JPLPRServerHelper.IsValidJPLPRServerFolder(selectedFolder))
                 {
                     AddLog(LogItem.Error("Invalid JP LPR Server Folder: " + selectedFolder));
                 }

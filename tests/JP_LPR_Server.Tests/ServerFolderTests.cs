@@ -39,10 +39,10 @@ namespace JP_LPR_Server.Tests
         {
             string serverFolder = TestFolders.MakeServerFolder();
             string emptyFolder = TestFolders.NewFolder();
-            Assert.True(JPLPRServerHelper.InValidJPLPRServerFolder(serverFolder));
-            Assert.False(JPLPRServerHelper.InValidJPLPRServerFolder(emptyFolder));
-            Assert.True(VisualStudioHelper.InValidVisualStudioCommonToolsFolder(VisualStudioStandIn));
-            Assert.False(VisualStudioHelper.InValidVisualStudioCommonToolsFolder(emptyFolder));
+            Assert.True(JPLPRServerHelper.IsValidJPLPRServerFolder(serverFolder));
+            Assert.False(JPLPRServerHelper.IsValidJPLPRServerFolder(emptyFolder));
+            Assert.True(VisualStudioHelper.IsValidVisualStudioCommonToolsFolder(VisualStudioStandIn));
+            Assert.False(VisualStudioHelper.IsValidVisualStudioCommonToolsFolder(emptyFolder));
 
             string saved = LocalStorage.JPLPRServerFolder;
             try
