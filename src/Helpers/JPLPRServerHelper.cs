@@ -19,15 +19,15 @@ namespace JP_LPR_Server.Helpers
             {
                 ZipFileHelper.Zip(new string[]
                 {
-                    CombileReleaseFilePath(jpLPRServerFolder, "MySql.Data.dll"),
-                    CombileReleaseFilePath(jpLPRServerFolder, "Newtonsoft.Json.dll"),
-                    CombileReleaseFilePath(jpLPRServerFolder, "ObdeNix.CrossSync.exe"),
-                    CombileReleaseFilePath(jpLPRServerFolder, "System.Buffers.dll"),
+                    CombineReleaseFilePath(jpLPRServerFolder, "MySql.Data.dll"),
+                    CombineReleaseFilePath(jpLPRServerFolder, "Newtonsoft.Json.dll"),
+                    CombineReleaseFilePath(jpLPRServerFolder, "ObdeNix.CrossSync.exe"),
+                    CombineReleaseFilePath(jpLPRServerFolder, "System.Buffers.dll"),
                 }, zipFileName);
             });
         }
 
-        private static string CombileReleaseFilePath(string jpLPRServerFolder, string fileName)
+        private static string CombineReleaseFilePath(string jpLPRServerFolder, string fileName)
         {
             return Path.Combine(jpLPRServerFolder, "bin", "x64", "Release", fileName);
         }

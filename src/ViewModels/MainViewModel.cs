@@ -237,7 +237,7 @@ namespace JP_LPR_Server.ViewModels
                 OnChooseFolderClick = new MyICommand<object>(ChooseFolderHandler);
                 OnBuildClick = new MyICommand(BuildSolutionHandler);
                 OnPushToVersionClick = new MyICommand(PushToVersionHandler);
-                OnTrainClick = new MyICommand<string>(TrainHanlder);
+                OnTrainClick = new MyICommand<string>(TrainHandler);
 
                 //FOLDER
                 VisualStudioCommonToolsFolder = LocalStorage.VisualStudioCommonToolsFolder;
@@ -515,7 +515,7 @@ namespace JP_LPR_Server.ViewModels
         /// <summary>
         /// Any value other than "Hiragana" or "Number", including null, trains the province model.
         /// </summary>
-        private void TrainHanlder(string type)
+        private void TrainHandler(string type)
         {
             TrainModelTypeEnum trainModelType = TrainModelTypeEnum.PROVINCE;
             if (type == "Hiragana")
