@@ -136,19 +136,19 @@ namespace JP_LPR_Server.Helpers
             }
         }
 
-        public static void CheckJPLPRServerVersion(string jpLPRServerFolder)
+        public static void CheckJPLPRServerVersion(string jpLPRServerVersion)
         {
-            string[] versionParts = jpLPRServerFolder.Split('.');
+            string[] versionParts = jpLPRServerVersion.Split('.');
             if (versionParts.Length != 4)
             {
-                throw new Exception($"Invalid JP LPR Server Version. Ex: 4.0.0.0");
+                throw new Exception("Invalid JP LPR Server Version. Ex: 4.0.0.0");
             }
 
             foreach (var part in versionParts)
             {
                 if (!int.TryParse(part, out _))
                 {
-                    throw new Exception($"Invalid JP LPR Server Version. Ex: 4.0.0.0");
+                    throw new Exception("Invalid JP LPR Server Version. Ex: 4.0.0.0");
                 }
             }
         }
